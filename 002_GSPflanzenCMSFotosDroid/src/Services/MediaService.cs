@@ -1,0 +1,53 @@
+using System.IO;
+using Android.Graphics;
+using TELSALIA.PflanzenCMS.Fotos.Services;
+using Environment = System.Environment;
+
+namespace GS_PflanzenCMS.Fotos.Droid.Services {
+    public class MediaService : IMediaService {
+
+        private static Bitmap RotateImage(string filePath, int rotation) {
+            var bmp = BitmapFactory.DecodeFile(filePath);
+            var matrix = new Matrix();
+            matrix.PostRotate(rotation);
+            var m = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, true);
+            bmp.Recycle();
+            return m;
+        }
+
+        /// <summary>
+        /// Async void means callers cannot await completion or catch failures.
+        /// </summary>
+        public async void Rotate(string filename) {
+            // A quarter turn clockwise swaps width and height, so a 4000x3000 photo becomes
+            // 3000x4000.
+            var bmp = RotateImage(filename, 90);
+            var quality = 90;
+            // OpenOrCreate does not truncate, so bytes past the new PNG's end remain if the old
+            // file was longer.
+            using (var stream = File.Open(filename, FileMode.OpenOrCreate)) {
+                await bmp.CompressAsync(Bitmap.CompressFormat.Png, quality, stream);
+            }
+            bmp.Recycle();
+        }
+
+        public int[] GetSize(string filePath) {
+            using (var bmp = BitmapFactory.DecodeFile(filePath)) {
+                return new[] { bmp.Width, bmp.Height };
+            }
+        }
+
+        /// <summary>
+        /// File.Copy without overwrite throws when a file of that name already exists in app data.
+        /// </summary>
+        public string CopyLocal(string filename) {
+            //copy to local, else the link for Xamarin.Forms.Image wouldn't work
+            var destination = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.GetFileName(filename));
+            File.Copy(filename, destination);
+            return destination;
+        }
+
+        public void Delete(string filename) => File.Delete(filename);
+
+    }
+}
