@@ -1,6 +1,5 @@
 using TELSALIA.Core.Forms.Controllers;
 using TELSALIA.Core.Forms.Controls;
-using TELSALIA.Data.CMS.Controllers;
 using TELSALIA.Data.CMS.Models;
 using TELSALIA.Library;
 using TELSALIA.Library.Interfaces;

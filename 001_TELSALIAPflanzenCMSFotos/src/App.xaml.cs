@@ -2,10 +2,8 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using TELSALIA.Core.Forms.Classes;
-using TELSALIA.Core.Forms.Controllers;
 using TELSALIA.Data.CMS;
 using TELSALIA.Data.CMS.Models;
-using TELSALIA.Library.Helpers;
 using TELSALIA.PflanzenCMS.Fotos.Args;
 using TELSALIA.PflanzenCMS.Fotos.Controllers;
 using TELSALIA.PflanzenCMS.Fotos.Interfaces;
@@ -19,16 +17,12 @@ using Xamarin.Forms.Xaml;
 using System.Net;
 using System.Linq;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.WindowsSpecific;
 using TELSALIA.PflanzenCMS.Fotos.Modules;
 using TELSALIA.PflanzenCMS.Fotos.Services;
 using CoreModule = TELSALIA.PflanzenCMS.Fotos.Modules.CoreModule;
-using Akavache;
-using TELSALIA.Core.Forms.Interfaces;
 
 namespace TELSALIA.PflanzenCMS.Fotos
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application, TELSALIA.Library.Interfaces.IApp
     {
         public TELSALIA.Library.Interfaces.IKernel Kernel { get; set; }

@@ -1,3 +1,4 @@
+using Microsoft.AppCenter.Analytics;
 using TELSALIA.PflanzenCMS.Fotos.Args;
 using TELSALIA.PflanzenCMS.Fotos.ViewModels;
 using TELSALIA.PflanzenCMS.Fotos.Interfaces;
@@ -5,10 +6,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using VD.Library;
-using VD.Library.Services;
-using VD.Locale;
-using static VD.Locale.Texts;
+using SELTARIX.Library;
+using SELTARIX.Library.Services;
+using SELTARIX.Locale;
+using static SELTARIX.Locale.Texts;
 
 namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 {
@@ -142,7 +143,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                         {
                             // Cached data from the previous session is dropped before the new
                             // token is stored.
-                            Kernel.Get<GS.Data.CMS.Interfaces.IContext>().InvalidateAll();
+                            Kernel.Get<TELSALIA.Data.CMS.Interfaces.IContext>().InvalidateAll();
 
                             settings.Token = model.Token;
                             settings.MemberID = model.MemberID;

@@ -1,5 +1,5 @@
-using GS.Data.CMS.Models;
-using GS.Data.CMS.Params;
+using Microsoft.AppCenter.Analytics;
+using TELSALIA.Data.CMS.Models;
 using TELSALIA.PflanzenCMS.Fotos.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using TELSALIA.PflanzenCMS.Fotos.Extensions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
-using VD.Library.Services;
+using SELTARIX.Library.Services;
 
 namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 {
@@ -85,7 +85,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                 }
 
                 // The cached article is invalidated so the next load shows the photo as gone.
-                Kernel.Get<GS.Data.CMS.Interfaces.IContext>().Invalidate("api/articles/{id},id=" + id);
+                Kernel.Get<TELSALIA.Data.CMS.Interfaces.IContext>().Invalidate("api/articles/{id},id=" + id);
             }
         }
 

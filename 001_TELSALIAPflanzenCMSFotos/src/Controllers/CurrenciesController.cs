@@ -1,6 +1,5 @@
 using TELSALIA.Core.Forms.ViewModels;
-using GS.Data.CMS.Models;
-using GS.Data.CMS.Params;
+using TELSALIA.Data.CMS.Models;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 

@@ -1,3 +1,4 @@
+using Microsoft.AppCenter.Analytics;
 using TELSALIA.Data.CMS;
 using TELSALIA.Data.CMS.Models;
 using TELSALIA.Library.Classes;

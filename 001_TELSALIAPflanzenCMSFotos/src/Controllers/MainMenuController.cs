@@ -6,7 +6,7 @@ using TELSALIA.PflanzenCMS.Fotos.Extensions;
 using TELSALIA.PflanzenCMS.Fotos.Services;
 using TELSALIA.PflanzenCMS.Fotos.ViewModels;
 using Ninject;
-using VD.Library.Services;
+using SELTARIX.Library.Services;
 
 namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 {
@@ -141,7 +141,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                 }
             };
             // The icon is set only on the first platform given to OnPlatform; the others get null.
-            return Page(model, "Menü", Xamarin.Forms.Device.OnPlatform("menuohneschatten30x30.png", null, null));
+            return Page(model, nameof(Index), "Menü", Xamarin.Forms.Device.OnPlatform("menuohneschatten30x30.png", null, null));
         }
     }
 }

@@ -1,3 +1,4 @@
+using Microsoft.AppCenter.Analytics;
 using System.Threading.Tasks;
 using TELSALIA.Core.Forms.Controllers;
 using TELSALIA.PflanzenCMS.Fotos.ViewModels;

@@ -1,5 +1,5 @@
+using Microsoft.AppCenter.Analytics;
 using TELSALIA.Core.Forms.Controllers;
-using TELSALIA.Core.Forms.Extensions;
 using TELSALIA.Data.CMS.Interfaces;
 using TELSALIA.Data.CMS.Models;
 using TELSALIA.Library.Classes;
@@ -15,8 +15,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using SELTARIX.Library;
-using SELTARIX.Library.Classes;
-using SELTARIX.Library.Extensions;
 using SELTARIX.Library.Services;
 using Xamarin.Forms;
 

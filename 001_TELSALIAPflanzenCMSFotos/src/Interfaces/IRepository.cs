@@ -1,4 +1,4 @@
-using GS.Library.Classes;
+using TELSALIA.Library.Classes;
 using TELSALIA.PflanzenCMS.Fotos.Models;
 using System.Threading.Tasks;
 
@@ -9,7 +9,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Interfaces
         /// <summary>
         /// Page results are wrapped in Paginated so callers get one page at a time.
         /// </summary>
-        Task<Paginated<T>> FindAll(string search, int pageIndex, int pageSize, string orderBy);
+        Task<Paginated<T>> FindAll(string search, int pageIndex, int pageSize, string orderBy = null);
         Task<T> Get(long id);
         Task<T> Create(T entity);
         Task<T> Update(T entity);

@@ -1,5 +1,5 @@
-using GS.Data.CMS.Models;
-using GS.Library.Classes;
+using TELSALIA.Data.CMS.Models;
+using TELSALIA.Library.Classes;
 using TELSALIA.PflanzenCMS.Fotos.Models;
 using System.Threading.Tasks;
 
@@ -10,7 +10,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Interfaces
         /// <summary>
         /// Both the article and its key are passed, so lookups can be narrowed by either.
         /// </summary>
-        Task<Paginated<Upload>> FindAllForArticle(Article article, ArticleKey articleKey, string search, int pageIndex, int pageSize, string orderBy);
+        Task<Paginated<Upload>> FindAllForArticle(Article article, ArticleKey articleKey = null, string search = null, int pageIndex = 0, int pageSize = 20, string orderBy = null);
         /// <summary>
         /// Any and Count let callers check for stored uploads without loading pages.
         /// </summary>

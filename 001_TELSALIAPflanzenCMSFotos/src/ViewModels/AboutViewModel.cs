@@ -2,7 +2,6 @@ using TELSALIA.Core.Forms;
 using System.Windows.Input;
 using SELTARIX.Locale;
 using TELSALIA.Core.Forms.ViewModels;
-using SELTARIX.Library.Extensions;
 
 namespace TELSALIA.PflanzenCMS.Fotos.ViewModels
 {

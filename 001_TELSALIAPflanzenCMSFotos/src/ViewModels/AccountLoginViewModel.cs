@@ -3,8 +3,6 @@ using TELSALIA.Core.Forms.ViewModels;
 using TELSALIA.Data.CMS.Models;
 using TELSALIA.PflanzenCMS.Fotos.Args;
 using System.Windows.Input;
-using SELTARIX.Library.Backgrounds;
-using SELTARIX.Library.Classes;
 using SELTARIX.Locale;
 
 namespace TELSALIA.PflanzenCMS.Fotos.ViewModels

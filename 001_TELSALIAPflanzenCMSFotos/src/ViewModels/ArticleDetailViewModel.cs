@@ -1,6 +1,5 @@
 using TELSALIA.Data.CMS.Models;
 using TELSALIA.Library.Classes;
-using TELSALIA.Library.ExceptionHandling;
 using System.Windows.Input;
 
 namespace TELSALIA.PflanzenCMS.Fotos.ViewModels

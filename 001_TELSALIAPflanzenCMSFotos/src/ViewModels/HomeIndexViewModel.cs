@@ -5,7 +5,6 @@ using TELSALIA.Library.Classes;
 using TELSALIA.PflanzenCMS.Fotos.Args;
 using TELSALIA.PflanzenCMS.Fotos.Views;
 using System.Windows.Input;
-using SELTARIX.Library.Backgrounds;
 using SELTARIX.Locale;
 using Xamarin.Forms;
 

@@ -1,8 +1,7 @@
 using System;
 using System.Globalization;
-using TELSALIA.Library.DependencyInjection;
 using TELSALIA.Library.Interfaces;
-using VD.Library.Services;
+using SELTARIX.Library.Services;
 using Xamarin.Forms;
 
 namespace TELSALIA.Core.Forms.Converters
