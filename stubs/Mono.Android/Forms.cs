@@ -67,6 +67,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         private static readonly List<Page> visible = new List<Page>();
+        private static FormsAppCompatActivity current = null;
 
         /// <summary>
         /// The pages on screen: the menu and the detail's current page.
@@ -78,6 +79,13 @@ namespace Xamarin.Forms.Platform.Android
 
         protected void LoadApplication(Application application)
         {
+            // A new main activity replaces the one before, which shows no more dialogs.
+            if (current != null)
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(current, "Xamarin.SendAlert");
+                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(current, "Xamarin.ShowActionSheet");
+            }
+            current = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) =>
                 args.SetResult(Dialogs.Show(new Dialog { Title = args.Title, Message = args.Message, Buttons = new[] { args.Accept, args.Cancel }.Where(m => m != null).ToArray(), Cancel = args.Cancel }) == args.Accept));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) =>
@@ -167,6 +175,21 @@ namespace Xamarin.Forms.Platform.Android
         protected override void DisableTimer() => timer?.Dispose();
     }
 
+    /// <summary>
+    /// The app's own storage: a folder in its app data.
+    /// </summary>
+    internal class AppStorage : IIsolatedStorageFile
+    {
+        private static string path(string name) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "IsolatedStorage", name);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(AppStorage.path(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(AppStorage.path(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(AppStorage.path(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(AppStorage.path(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(AppStorage.path(path), mode, access));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(AppStorage.path(path), mode, access, share));
+    }
+
     public class AndroidPlatformServices : IPlatformServices
     {
         private static readonly HttpClient client = new HttpClient();
@@ -215,7 +238,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => client.GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Isolated storage is not on this device.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         public void OpenUriAction(Uri uri)
         {
