@@ -59,8 +59,11 @@ namespace Android.App
 
     public class Activity : Android.Content.Context
     {
+        private bool created = false;
+
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
         {
+            created = true;
         }
 
         /// <summary>
@@ -72,6 +75,9 @@ namespace Android.App
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
             var activity = new T();
             activity.OnCreate(null);
+            // Android refuses an activity whose OnCreate did not call the base one.
+            if (!activity.created)
+                throw new InvalidOperationException(typeof(T).Name + " did not call through to base.OnCreate()");
             return activity;
         }
     }

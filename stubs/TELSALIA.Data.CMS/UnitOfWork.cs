@@ -131,6 +131,15 @@ namespace TELSALIA.Data.CMS
             Context = context;
         }
 
+        /// <summary>
+        /// Another way to the same cache and server.
+        /// </summary>
+        protected UnitOfWork(UnitOfWork unitOfWork) : this(unitOfWork.Context)
+        {
+            Token = unitOfWork.Token;
+            EndPoint = unitOfWork.EndPoint;
+        }
+
         public IContext Context { get; }
         public string Token { get; set; }
         public string EndPoint { get; set; }
@@ -201,10 +210,8 @@ namespace TELSALIA.Data.CMS
     /// </summary>
     public class CacheOnlyUnitOfWork : UnitOfWork
     {
-        public CacheOnlyUnitOfWork(UnitOfWork unitOfWork) : base(unitOfWork.Context)
+        public CacheOnlyUnitOfWork(UnitOfWork unitOfWork) : base(unitOfWork)
         {
-            Token = unitOfWork.Token;
-            EndPoint = unitOfWork.EndPoint;
         }
 
         protected internal override Task<T> Read<T>(string key, Func<Task<T>> remote)
@@ -229,10 +236,8 @@ namespace TELSALIA.Data.CMS
     /// </summary>
     public class RemoteOnlyUnitOfWork : UnitOfWork
     {
-        public RemoteOnlyUnitOfWork(UnitOfWork unitOfWork) : base(unitOfWork.Context)
+        public RemoteOnlyUnitOfWork(UnitOfWork unitOfWork) : base(unitOfWork)
         {
-            Token = unitOfWork.Token;
-            EndPoint = unitOfWork.EndPoint;
         }
 
         protected internal override Task<T> Read<T>(string key, Func<Task<T>> remote)
@@ -249,7 +254,7 @@ namespace TELSALIA.Data.CMS
     {
         private readonly object value;
 
-        public KeyUnitOfWork(UnitOfWork unitOfWork, object value) : base(unitOfWork.Context)
+        public KeyUnitOfWork(UnitOfWork unitOfWork, object value) : base(unitOfWork)
         {
             this.value = value;
         }
