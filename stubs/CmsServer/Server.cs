@@ -58,7 +58,15 @@ namespace CmsServer
             var data = JsonConvert.DeserializeObject<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
             foreach (var picture in data.Pictures)
                 data.Files[picture.FileID] = image(picture.ID);
-            app.Lifetime.ApplicationStarted.Register(() => data.BaseUrl = app.Urls.First().TrimEnd('/') + "/");
+            // Picture addresses name the server, known once it listens.
+            app.Lifetime.ApplicationStarted.Register(() =>
+            {
+                data.BaseUrl = app.Urls.First().TrimEnd('/') + "/";
+                foreach (var picture in data.Pictures)
+                    picture.Url = data.BaseUrl + "api/files/" + picture.FileID;
+                foreach (var photo in photos(data))
+                    photo.Picture = new PictureEntityReference(picture(data, photo.Picture.ID));
+            });
 
             app.Use(async (context, next) =>
             {
@@ -95,7 +103,7 @@ namespace CmsServer
                 var searchArgs = JsonConvert.DeserializeObject<SearchArgs>(args ?? "{}");
                 var member = data.Tokens[request.Headers["Token"]].MemberID;
                 var order = typeof(Article).GetProperty(orderBy ?? nameof(Article.Title)) ?? throw new BadHttpRequestException("Unbekannte Sortierung " + orderBy);
-                var found = articles(data).Where(m => m.MemberID == member && (searchArgs.OwnerMemberID == null || searchArgs.OwnerMemberID == member) && matches(m, term))
+                var found = data.Articles.Where(m => m.MemberID == member && (searchArgs.OwnerMemberID == null || searchArgs.OwnerMemberID == member) && matches(m, term))
                     .OrderBy(m => order.GetValue(m)).ToList();
                 var items = found.Skip(pageIndex * pageSize).Take(pageSize).Select(m => new Item { ID = m.ArticleID, Title = m.Title, Title2 = m.Name2, RowVersion = m.RowVersion, Picture = m.Photos.FirstOrDefault()?.Picture });
                 return json(new Paginated<Item>(pageIndex, pageSize, items, found.Count));
@@ -156,21 +164,13 @@ namespace CmsServer
 
         private static IResult json(object value) => Results.Text(JsonConvert.SerializeObject(value), "application/json");
 
-        private static IEnumerable<StoredArticle> articles(Data data)
-        {
-            foreach (var article in data.Articles)
-                foreach (var photo in article.Photos.Cast<Photo>().Concat(article.Keys.SelectMany(m => m.Photos)))
-                    photo.Picture = new PictureEntityReference(picture(data, photo.Picture.ID));
-            return data.Articles;
-        }
+        private static IEnumerable<Photo> photos(Data data) => data.Articles.SelectMany(m => m.Photos.Cast<Photo>().Concat(m.Keys.SelectMany(k => k.Photos)));
 
-        private static StoredArticle article(Data data, long id) => articles(data).SingleOrDefault(m => m.ArticleID == id) ?? throw new BadHttpRequestException($"Artikel {id} nicht gefunden", 404);
+        private static StoredArticle article(Data data, long id) => data.Articles.SingleOrDefault(m => m.ArticleID == id) ?? throw new BadHttpRequestException($"Artikel {id} nicht gefunden", 404);
 
         private static Picture picture(Data data, long id)
         {
-            var picture = data.Pictures.SingleOrDefault(m => m.ID == id) ?? throw new BadHttpRequestException($"Bild {id} nicht gefunden", 404);
-            picture.Url = data.BaseUrl + "api/files/" + picture.FileID;
-            return picture;
+            return data.Pictures.SingleOrDefault(m => m.ID == id) ?? throw new BadHttpRequestException($"Bild {id} nicht gefunden", 404);
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace CmsServer
         /// </summary>
         private static List<T> withIds<T>(Data data, List<T> photos) where T : Photo
         {
-            var next = data.Articles.SelectMany(m => m.Photos.Cast<Photo>().Concat(m.Keys.SelectMany(k => k.Photos))).Select(m => m.PhotoID).DefaultIfEmpty().Max();
+            var next = Server.photos(data).Select(m => m.PhotoID).DefaultIfEmpty().Max();
             foreach (var photo in photos.Where(m => m.PhotoID == 0))
                 photo.PhotoID = ++next;
             return photos;
