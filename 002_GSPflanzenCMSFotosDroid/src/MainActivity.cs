@@ -5,13 +5,10 @@ using TELSALIA.PflanzenCMS.Fotos;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-namespace GS_PflanzenCMS.Fotos.Droid
-{
+namespace GS_PflanzenCMS.Fotos.Droid {
     [Activity(MainLauncher = true)]
-    public class MainActivity : FormsAppCompatActivity
-    {
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
+    public class MainActivity : FormsAppCompatActivity {
+        protected override void OnCreate(Bundle savedInstanceState) {
             base.OnCreate(savedInstanceState);
 
             Forms.Init(this, savedInstanceState);

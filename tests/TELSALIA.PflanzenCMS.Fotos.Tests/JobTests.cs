@@ -45,7 +45,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
             var menu = (MainMenuViewModel)Root.Master.BindingContext;
             Assert.True(menu.LoggedIn);
             Assert.StartsWith(phone.Url.TrimEnd('/') + "/api/files/100?width=301&height=63", menu.Logo);
-            Assert.Equal("Artikel", Top.Title);
+            Assert.NotEmpty(await phone.Get("api/currencies?search=&pageIndex=0&pageSize=10"));
             Assert.Equal(new SettingsService().Token, Kernel.Get<IUnitOfWork>().Token);
             Assert.Equal("Baumschule Grünwald", new SettingsService().Member);
         }
@@ -61,9 +61,11 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
             searchBar.Text = "hortensie";
             searchBar.OnSearchButtonPressed();
             await Until(() => home.Items.Count == 1);
+            var articles = Kernel.Get<IUnitOfWork>().Articles;
+            var changed = await articles.Update(await articles.Get(16), new[] { nameof(Article.Photos) });
             var listView = Top.FindByName<ListViewEx>("listView");
             listView.BeginRefresh();
-            await Until(() => !listView.IsRefreshing && home.Items.Count == 1);
+            await Until(() => !listView.IsRefreshing && home.Items.Count == 1 && home.Items.First().RowVersion == changed.RowVersion);
 
             await Open(16);
             Assert.Equal("Hydrangea macrophylla", Top.Title);
