@@ -48,14 +48,22 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
             return phone;
         }
 
-        public async Task SignIn(string password = "demo")
+        public async Task SignIn()
         {
-            var login = await Visible<AccountLoginViewModel>();
-            login.Endpoint = Url;
-            login.Username = "demo";
+            await SignIn(await Visible<AccountLoginViewModel>(), Url, "demo", "demo");
+            await Visible<HomeIndexViewModel>(m => m.Ready);
+        }
+
+        /// <summary>
+        /// Fills in the login form and taps sign-in, then waits until the form is ready again.
+        /// </summary>
+        public static async Task SignIn(AccountLoginViewModel login, string endpoint, string user, string password)
+        {
+            login.Endpoint = endpoint;
+            login.Username = user;
             login.Password = password;
             login.LoginCommand.Execute(null);
-            await Visible<HomeIndexViewModel>(m => m.Ready);
+            await Until(() => login.Ready);
         }
 
         public Task StopServer() => server.StopAsync();

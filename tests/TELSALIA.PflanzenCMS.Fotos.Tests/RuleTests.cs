@@ -28,28 +28,19 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
 
         private const string notConnected = "Sie sind aktuell nicht mit dem Internet verbunden.";
 
-        private static async Task signIn(AccountLoginViewModel login, string endpoint, string user, string password)
-        {
-            login.Endpoint = endpoint;
-            login.Username = user;
-            login.Password = password;
-            login.LoginCommand.Execute(null);
-            await Until(() => login.Ready);
-        }
-
         [Fact]
         public async Task SignInRefusesEmptyFieldsWrongPasswordAndUnreachableEndpoint()
         {
             await using var phone = await Phone.Start(signIn: false);
             var login = await Visible<AccountLoginViewModel>();
 
-            await signIn(login, "", "", "");
+            await SignIn(login, "", "", "");
             await Alert("Anmelden", "Bitte geben Sie eine URL ein!");
-            await signIn(login, phone.Url, " ", "");
+            await SignIn(login, phone.Url, " ", "");
             await Alert("Anmelden", "Bitte geben Sie ein Passwort ein!");
-            await signIn(login, phone.Url, "demo", "falsch");
+            await SignIn(login, phone.Url, "demo", "falsch");
             await Alert("Fehler", "Benutzername oder Passwort falsch");
-            await signIn(login, "http://127.0.0.1:1", "demo", "demo");
+            await SignIn(login, "http://127.0.0.1:1", "demo", "demo");
             await Until(() => Shown().Count(m => m.Title == "Fehler") == 2);
 
             Assert.Same(login, Top.BindingContext);
