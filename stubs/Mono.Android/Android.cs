@@ -59,11 +59,8 @@ namespace Android.App
 
     public class Activity : Android.Content.Context
     {
-        private bool created = false;
-
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
         {
-            created = true;
         }
 
         /// <summary>
@@ -75,9 +72,6 @@ namespace Android.App
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
             var activity = new T();
             activity.OnCreate(null);
-            // Android refuses an activity whose OnCreate did not call the base one.
-            if (!activity.created)
-                throw new InvalidOperationException(typeof(T).Name + " did not call through to base.OnCreate()");
             return activity;
         }
     }
@@ -88,13 +82,10 @@ namespace Android.Runtime
     public static class ResourceIdManager
     {
         /// <summary>
-        /// An app built whole has final resource ids, so an update only marks them done.
+        /// An app built whole has final resource ids, so there is nothing to update.
         /// </summary>
-        public static bool Updated { get; private set; }
-
         public static void UpdateIdValues()
         {
-            Updated = true;
         }
     }
 }

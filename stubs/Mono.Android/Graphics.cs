@@ -21,9 +21,7 @@ namespace Android.Graphics
     {
         public enum CompressFormat
         {
-            Jpeg,
             Png,
-            Webp,
         }
 
         internal SKBitmap Pixels { get; private set; }
@@ -55,8 +53,7 @@ namespace Android.Graphics
 
         public Task<bool> CompressAsync(CompressFormat format, int quality, Stream stream)
         {
-            var encoded = format == CompressFormat.Png ? SKEncodedImageFormat.Png : format == CompressFormat.Jpeg ? SKEncodedImageFormat.Jpeg : SKEncodedImageFormat.Webp;
-            return Task.FromResult(Pixels.Encode(stream, encoded, quality));
+            return Task.FromResult(Pixels.Encode(stream, SKEncodedImageFormat.Png, quality));
         }
 
         public void Recycle()
