@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -128,9 +129,15 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
             var create = await Queue(details, group, turns: 1);
             Assert.Equal((64, 48, 90, 64 / 48d), (create.Entity.Width, create.Entity.Height, create.Rotation, create.Scale));
             Assert.Equal(1, group.UploadsCount);
-            var queued = (await Kernel.Get<IUploadsRepository>().FindAll(null, 0, 20)).Items.Single();
+            var uploads = Kernel.Get<IUploadsRepository>();
+            var queued = (await uploads.FindAll(null, 0, 20)).Items.Single();
             Assert.Equal((11L, 111L, 90), (queued.ArticleID, queued.ArticleKeyID, queued.Rotation));
             Assert.True(File.Exists(queued.Path));
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Data"), Path.GetDirectoryName(queued.Path));
+
+            await Queue(details, group, source: "Bestehendes Foto wählen");
+            Assert.Equal(2, group.UploadsCount);
+            Assert.Equal(2, (await uploads.FindAllForArticle(group.Article, group.Entity as ArticleKey)).Items.Count);
         }
 
         [Fact]

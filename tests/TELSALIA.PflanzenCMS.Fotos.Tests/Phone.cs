@@ -154,11 +154,11 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
         }
 
         /// <summary>
-        /// Takes a new photo for the group and saves it into the queue.
+        /// Takes a new photo (or, by the sheet's other answer, picks one) for the group and saves it into the queue.
         /// </summary>
-        public static async Task<UploadsCreateViewModel> Queue(ArticleDetailViewModel details, ArticlePhotosGroup group, int turns = 0)
+        public static async Task<UploadsCreateViewModel> Queue(ArticleDetailViewModel details, ArticlePhotosGroup group, int turns = 0, string source = "Neues Foto aufnehmen")
         {
-            Tap("Neues Foto aufnehmen");
+            Tap(source);
             details.CreateCommand.Execute(group);
             var create = await Visible<UploadsCreateViewModel>(m => m.Ready);
             for (var i = 0; i < turns; i++)
