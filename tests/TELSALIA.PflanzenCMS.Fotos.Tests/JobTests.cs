@@ -138,6 +138,10 @@ namespace TELSALIA.PflanzenCMS.Fotos.Tests
             await Queue(details, group, source: "Bestehendes Foto wählen");
             Assert.Equal(2, group.UploadsCount);
             Assert.Equal(2, (await uploads.FindAllForArticle(group.Article, group.Entity as ArticleKey)).Items.Count);
+
+            await Queue(details, group, source: "Bestehendes Foto wählen");
+            var paths = (await uploads.FindAllForArticle(group.Article, group.Entity as ArticleKey)).Items.Select(m => m.Path);
+            Assert.Equal(3, paths.Distinct().Count(File.Exists));
         }
 
         [Fact]

@@ -28,8 +28,8 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
     {
         /// <summary>
         /// Copies a picked or captured photo into a "Data" folder under the app's documents so the
-        /// queue does not depend on the media plugin's temporary file. File.Copy does not
-        /// overwrite, so a second photo with the same file name throws here.
+        /// queue does not depend on the media plugin's temporary file. A file name already in the
+        /// folder gets _1, _2, ... appended, so no queued photo is overwritten.
         /// </summary>
         public string copyLocal(string filename)
         {
@@ -38,6 +38,8 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             if (!Directory.Exists(data)) Directory.CreateDirectory(data);
 
             var filepath = Path.Combine(data, Path.GetFileName(filename));
+            for (var i = 1; File.Exists(filepath); i++)
+                filepath = Path.Combine(data, $"{Path.GetFileNameWithoutExtension(filename)}_{i}{Path.GetExtension(filename)}");
             File.Copy(filename, filepath);
             return filepath;
         }

@@ -2,6 +2,7 @@ using System.IO;
 using Android.Graphics;
 using TELSALIA.PflanzenCMS.Fotos.Services;
 using Environment = System.Environment;
+using Path = System.IO.Path;
 
 namespace GS_PflanzenCMS.Fotos.Droid.Services {
     public class MediaService : IMediaService {
@@ -23,9 +24,7 @@ namespace GS_PflanzenCMS.Fotos.Droid.Services {
             // 3000x4000.
             var bmp = RotateImage(filename, 90);
             var quality = 90;
-            // OpenOrCreate does not truncate, so bytes past the new PNG's end remain if the old
-            // file was longer.
-            using (var stream = File.Open(filename, FileMode.OpenOrCreate)) {
+            using (var stream = File.Open(filename, FileMode.Create)) {
                 await bmp.CompressAsync(Bitmap.CompressFormat.Png, quality, stream);
             }
             bmp.Recycle();
@@ -38,11 +37,13 @@ namespace GS_PflanzenCMS.Fotos.Droid.Services {
         }
 
         /// <summary>
-        /// File.Copy without overwrite throws when a file of that name already exists in app data.
+        /// A file of that name already in app data is kept: the copy gets _1, _2, ... appended.
         /// </summary>
         public string CopyLocal(string filename) {
             //copy to local, else the link for Xamarin.Forms.Image wouldn't work
             var destination = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.GetFileName(filename));
+            for (var i = 1; File.Exists(destination); i++)
+                destination = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"{Path.GetFileNameWithoutExtension(filename)}_{i}{Path.GetExtension(filename)}");
             File.Copy(filename, destination);
             return destination;
         }
