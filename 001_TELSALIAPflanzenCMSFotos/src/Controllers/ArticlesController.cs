@@ -53,8 +53,8 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             }
         }
         /// <summary>
-        /// Removes the photo from its shown group, then from the freshly loaded article or key, and
-        /// saves only the changed collections.
+        /// Removes the photo from the freshly loaded article or key, saves only the changed
+        /// collections, then removes it from its shown group.
         /// </summary>
         protected async Task delete(ArticleDetailViewModel model, long id, Photo photo)
         {
@@ -64,7 +64,6 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 
                 // Single throws when the photo is in no group or in more than one.
                 var group = model.Photos.Single(m => m.Contains(photo));
-                group.Remove(photo);
 
                 var entity = await repo.Get(id);
 
@@ -83,6 +82,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 
                     await repo.Update(entity, new string[] { "Keys", "Keys.Photos", "Keys.Photos.*" });
                 }
+                group.Remove(photo);
 
                 // The cached article is invalidated so the next load shows the photo as gone.
                 Kernel.Get<TELSALIA.Data.CMS.Interfaces.IContext>().Invalidate("api/articles/{id},id=" + id);

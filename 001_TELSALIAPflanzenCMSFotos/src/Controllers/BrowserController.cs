@@ -38,7 +38,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             if (name == null)
                 throw new System.IO.FileNotFoundException(key);
 
-            var stream = assembly.GetManifestResourceStream(name);
+            using var stream = assembly.GetManifestResourceStream(name);
             if (stream == null)
                 throw new System.IO.FileNotFoundException(key);
 

@@ -131,9 +131,9 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                                 total++;
                             }
 
-                            // Dictionary.Add throws if the same article ID appears on two pages,
-                            // for example when server data shifts between page requests.
-                            itemsByArticleID.Add(item.ID, item);
+                            // The indexer keeps the later item when the same article ID appears on
+                            // two pages, for example when server data shifts between page requests.
+                            itemsByArticleID[item.ID] = item;
 
                             count++;
                             // Progress spans both phases: total starts at the server's TotalCount

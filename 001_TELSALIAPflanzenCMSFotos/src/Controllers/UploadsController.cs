@@ -205,11 +205,11 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                         if (abortSignal.IsSet) break;
                     }
                 }
-                // The group's counter is reset to 0 even after an abort, although photos may still
-                // be queued.
+                // The group's counter shows what is still queued for it, so after an abort the
+                // photos not yet uploaded.
                 if (group != null)
                 {
-                    group.UploadsCount = 0;
+                    group.UploadsCount = (await UnitOfWork.Uploads.FindAllForArticle(group.Article, group.Entity as ArticleKey)).TotalCount;
                     await Navigation.PopAsync();
                 }
 

@@ -13,6 +13,6 @@ namespace TELSALIA.PflanzenCMS.Fotos.Interfaces
         Task<T> Get(long id);
         Task<T> Create(T entity);
         Task<T> Update(T entity);
-        Task Delete(Upload entity);
+        Task Delete(T entity);
     }
 }
