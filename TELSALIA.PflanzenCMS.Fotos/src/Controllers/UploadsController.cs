@@ -48,15 +48,15 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
         {
             using (model.BeginUpdate())
             {
-                var UploadsRepository = UnitOfWork.Uploads;
+                var uploadsRepository = UnitOfWork.Uploads;
 
                 // The loader captures the group, so paging stays limited to the group's article
                 // and key when a group was given.
                 model.Items.LoadItems = async (search, pageIndex, pageSize) =>
                     await Try(() =>
                         group == null
-                        ? UploadsRepository.FindAll(search, pageIndex, pageSize)
-                        : UploadsRepository.FindAllForArticle(group.Article, group.Entity as ArticleKey, search, pageIndex, pageSize));
+                        ? uploadsRepository.FindAll(search, pageIndex, pageSize)
+                        : uploadsRepository.FindAllForArticle(group.Article, group.Entity as ArticleKey, search, pageIndex, pageSize));
 
                 var count = await model.Items.Load();
                 // An empty result shows the "no pictures" header; any other count clears it.
@@ -68,15 +68,14 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
         {
             using (model.BeginUpdate())
             {
-                var UploadsRepository = UnitOfWork.Uploads;
-                model.Entity = await UploadsRepository.Get(id);
+                model.Entity = await UnitOfWork.Uploads.Get(id);
 
                 model.Image = model.Entity.Path;
                 model.Rotation = model.Entity.Rotation;
                 // Rotating by 90 or 270 degrees swaps width and height, so the image is scaled by
                 // the width/height ratio to fit. For example, a 4000x3000 photo at 90 degrees gets
                 // Scale 4000/3000 ≈ 1.33; at 0 or 180 degrees Scale stays 1.
-                model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / (double)model.Entity.Height;
+                model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / model.Entity.Height;
                 View.Title = model.Entity.Name;
             }
         }
@@ -87,7 +86,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             {
                 model.Image = model.Entity.Path;
                 model.Rotation = model.Entity.Rotation;
-                model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / (double)model.Entity.Height;
+                model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / model.Entity.Height;
             }
         }
 
@@ -97,14 +96,13 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             // Keeps the rotation in 0, 90, 180 or 270: 270 + 90 = 360 wraps to 0.
             model.Entity.Rotation = rotation >= 360 ? rotation - 360 : rotation;
             model.Rotation = model.Entity.Rotation;
-            model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / (double)model.Entity.Height;
+            model.Scale = model.Rotation % 180 == 0 ? 1 : (double)model.Entity.Width / model.Entity.Height;
             await UnitOfWork.Uploads.Update(model.Entity);
         }
 
         protected async Task delete(UploadsIndexViewModel model, Upload upload)
         {
-            var UploadsRepository = UnitOfWork.Uploads;
-            await UploadsRepository.Delete(upload);
+            await UnitOfWork.Uploads.Delete(upload);
             model.Items.Remove(upload);
             // The record and list entry are removed before the file. If the repository delete
             // throws, the file is kept.
@@ -128,19 +126,19 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                 {
                     model.ProgressBar = true;
 
-                    var ArticlesRepository = UnitOfWork.Articles;
+                    var articlesRepository = UnitOfWork.Articles;
 
                     var combinedProgress = new CombinedProgress();
                     combinedProgress.BeginProgress("index");
 
                     // A page size of 9999 fetches the whole queue in one page instead of paging.
-                    var allUplods = group != null
+                    var allUploads = group != null
                         ? await UnitOfWork.Uploads.FindAllForArticle(group.Article, group.Entity as ArticleKey, null, 0, 9999)
                         : await UnitOfWork.Uploads.FindAll(null, 0, 9999);
-                    var total = allUplods.TotalCount;
+                    var total = allUploads.TotalCount;
                     int count = 0;
 
-                    foreach (var upload in allUplods.Items)
+                    foreach (var upload in allUploads.Items)
                     {
                         var mimeType = Files.GetMimeType(new FileInfo(upload.Path));
                         using (var fstream = File.OpenRead(upload.Path))
@@ -149,7 +147,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                             // 3.
                             var picture = await UnitOfWork.Pictures.Upload(Path.GetFileName(upload.Path), fstream, mimeType, upload.Rotation / 90);
 
-                            var article = await ArticlesRepository.Get(upload.ArticleID);
+                            var article = await articlesRepository.Get(upload.ArticleID);
 
                             // ArticleKeyID 0 is what Create stores when the group has no
                             // ArticleKey, so the photo belongs to the article itself.
@@ -162,7 +160,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 
                                 // The property paths restrict the update to the photo collection
                                 // and its items.
-                                await ArticlesRepository.Update(article, new string[] { nameof(Article.Photos), nameof(Article.Photos) + ".*" });
+                                await articlesRepository.Update(article, new string[] { nameof(Article.Photos), nameof(Article.Photos) + ".*" });
                             }
                             else
                             {
@@ -176,7 +174,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                                     Picture = new PictureEntityReference(picture)
                                 });
 
-                                await ArticlesRepository.Update(article, new string[] { nameof(Article.Keys), nameof(Article.Keys) + "." + nameof(ArticleKey.Photos), nameof(Article.Keys) + "." + nameof(ArticleKey.Photos) + ".*" });
+                                await articlesRepository.Update(article, new string[] { nameof(Article.Keys), nameof(Article.Keys) + "." + nameof(ArticleKey.Photos), nameof(Article.Keys) + "." + nameof(ArticleKey.Photos) + ".*" });
                             }
 
                             // Drops the cached article response so the next read shows the new
@@ -226,11 +224,8 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
 
         protected async Task save(UploadsCreateViewModel model, ArticlePhotosGroup group)
         {
-            var mediaService = Kernel.Get<IMediaService>();
             model.Entity.Path = copyLocal(model.Entity.Path);
-
-            var UploadsRepository = UnitOfWork.Uploads;
-            await UploadsRepository.Create(model.Entity);
+            await UnitOfWork.Uploads.Create(model.Entity);
             group.UploadsCount++;
             await Navigation.PopAsync();
         }
