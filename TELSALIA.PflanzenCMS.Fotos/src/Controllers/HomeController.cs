@@ -68,8 +68,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                     // upload prompt appears at most once per process after it has been shown.
                     if(firstPage)
                     {
-                        var hasUploads = await UnitOfWork.Uploads.Any();
-                        if (hasUploads == true)
+                        if (await UnitOfWork.Uploads.Any())
                         {
                             if (await DisplayQuery("Bestätigung", "Es stehen Bilder zum Hochladen bereit. Jetzt hochladen?"))
                             {
@@ -101,7 +100,6 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                     var cacheOnlyUnitOfWork = new CacheOnlyUnitOfWork(UnitOfWork as UnitOfWork);
                     var remoteOnlyUnitOfWork = new RemoteOnlyUnitOfWork(UnitOfWork as UnitOfWork);
                     var remoteOnlySearchRepository = remoteOnlyUnitOfWork.Search;
-                    var articlesRepository = UnitOfWork.Articles;
                     var combinedProgress = new CombinedProgress();
                     combinedProgress.BeginProgress("index");
                     var toLoad = new List<Data.CMS.Models.Item>();
@@ -174,9 +172,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
                         tasks.Remove(finishedTask);
                         // The task has already completed, so Result does not block. A failed batch
                         // rethrows here wrapped in an AggregateException and ends the download.
-                        var t = finishedTask.Result;
-
-                        foreach (var article in t)
+                        foreach (var article in finishedTask.Result)
                         {
                             await cacheOnlyUnitOfWork.Cache(article, async m => await m.Articles.Get(article.ArticleID));
 
@@ -206,7 +202,7 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
             }
             // The cancel notice is shown after the UI is unlocked, and only when the signal was
             // set.
-            if (abortSignal.IsSet == true)
+            if (abortSignal.IsSet)
             {
                 await DisplayAlert("Abbruch", "Der Vorgang wurde abgebrochen!", "OK");
             }
@@ -215,7 +211,6 @@ namespace TELSALIA.PflanzenCMS.Fotos.Controllers
         public Page Index(MainMenuViewModel mainMenuViewModel, MasterDetailPage masterDetailPage)
         {
             Analytics.TrackEvent("Home");
-            var settings = Kernel.Get<Services.ISettingsService>();
             var model = Kernel.Get<HomeIndexViewModel>();
             model.PrepareUpdate();
             model.SelectedCommand = new Command(async (item) =>
