@@ -75,7 +75,7 @@ namespace TELSALIA.PflanzenCMS.Fotos
 					rootPage.Detail = BaseController.GetNavigationPage<HomeController>(mm =>
 					{
 						mainMenuViewModel.LoggedIn = true;
-						return mm.Index(rootPage.Master.BindingContext as MainMenuViewModel, rootPage);
+						return mm.Index(mainMenuViewModel, rootPage);
 					});
 
 					if (settings.LogoID.HasValue) mainMenuViewModel.Logo = new PictureEntityReference(settings.LogoID.Value, settings.LogoUrl, PictureDisplayMode.Custom).Size(301, 63, ScaleMode.AspectFill);

@@ -11,9 +11,7 @@ namespace GS_PflanzenCMS.Fotos.Droid.Services {
         public string Url => "file:///android_asset/";
 
         public string ReadAllTextFromAsset(string filename) {
-            // Forms.Context must be the MainActivity here, or the cast throws.
-            var Context = (MainActivity)Forms.Context;
-            using var reader = new StreamReader(Context.Assets.Open(filename));
+            using var reader = new StreamReader(Forms.Context.Assets.Open(filename));
             return reader.ReadToEnd();
         }
     }
