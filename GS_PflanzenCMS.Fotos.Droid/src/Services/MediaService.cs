@@ -11,9 +11,9 @@ namespace GS_PflanzenCMS.Fotos.Droid.Services {
             var bmp = BitmapFactory.DecodeFile(filePath);
             var matrix = new Matrix();
             matrix.PostRotate(rotation);
-            var m = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, true);
+            var rotated = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, true);
             bmp.Recycle();
-            return m;
+            return rotated;
         }
 
         /// <summary>

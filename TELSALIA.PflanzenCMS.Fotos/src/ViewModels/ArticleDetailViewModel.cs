@@ -35,12 +35,12 @@ namespace TELSALIA.PflanzenCMS.Fotos.ViewModels
     {
       if (string.IsNullOrEmpty(term))
         return true;
-      string term2 = term.ToLower();
-      if (key.Value != null && key.Value.ToLower().Contains(term2))
+      string lowerTerm = term.ToLower();
+      if (key.Value != null && key.Value.ToLower().Contains(lowerTerm))
         return true;
-      if (key.EAN != null && key.EAN.ToLower().Contains(term2))
+      if (key.EAN != null && key.EAN.ToLower().Contains(lowerTerm))
         return true;
-      if (key.Info != null && key.Info.ToLower().Contains(term2))
+      if (key.Info != null && key.Info.ToLower().Contains(lowerTerm))
         return true;
       return false;
     }
